@@ -32,10 +32,28 @@ public class AdsManager: MonoBehaviour
 
     void Awake()
     {
-        // Subscribed in Awake so the handlers are in place before any Start runs; nothing here
+        // Subscribed in Awake so the handlers are in place before any Start runs; OnDestroy
         // unsubscribes.
         IAPManager.OnAdsRemoved += IAPManager_OnAdsRemoved;
         GameHandler.OnInitializeAds += GameHandler_OnInitializeAds;
+    }
+
+    void OnDestroy()
+    {
+        IAPManager.OnAdsRemoved -= IAPManager_OnAdsRemoved;
+        GameHandler.OnInitializeAds -= GameHandler_OnInitializeAds;
+
+        // The rewarded video is one instance for the whole app, so this manager's handlers go too.
+        if (rewardBasedVideo != null)
+        {
+            rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+            rewardBasedVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+            rewardBasedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+            rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+            rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+            rewardBasedVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
+        }
     }
 
     private void GameHandler_OnInitializeAds()

@@ -153,6 +153,14 @@ public class BN_MenuSystem : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        BN_MenuPanel.OnPanelOpening -= BN_MenuPanel_OnPanelOpening;
+        BN_MenuPanel.OnPanelClosing -= BN_MenuPanel_OnPanelClosing;
+        GooglePlayGamesManager.OnPlayerAuthenticated -= GooglePlayGamesManager_OnPlayerAuthenticated;
+        GooglePlayGamesManager.OnPlayerUnauthenticated -= GooglePlayGamesManager_OnPlayerUnauthenticated;
+    }
+
     private void BN_MenuPanel_OnPanelClosing(BN_MenuPanel panel)
     {
         // When a panel closes, focus returns to the previous panel only if it is still shown.

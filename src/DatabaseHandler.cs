@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Firebase;
 using Firebase.Database;
+using Firebase.Extensions;
 using UnityEngine.UI;
 using TMPro;
 
@@ -62,9 +63,9 @@ public class DatabaseHandler : MonoBehaviour
 	
     public void InitializeFirebase()
     {
-        // The continuation can run off the main thread, so OnFirebaseInitialized subscribers may
-        // not be on the Unity thread.
-        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+        // The continuation runs on the Unity thread, so OnFirebaseInitialized subscribers may use
+        // the engine.
+        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task =>
         {
 
             var dependencyStatus = task.Result;

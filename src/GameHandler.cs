@@ -111,8 +111,8 @@ public class GameHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Static events are subscribed here and never removed, so reloading the scene through
-    /// ReloadGame adds another set of handlers that still point at the destroyed instance.
+    /// Static events are subscribed here and removed again in OnDestroy, so reloading the scene
+    /// through ReloadGame leaves no handler on the destroyed instance.
     /// </summary>
     private void Awake()
     {
@@ -158,6 +158,20 @@ public class GameHandler : MonoBehaviour
             // for example 50 gives the colour halfway between them.
             energyFillImage.color = Color.Lerp(Color.red, Color.green, energy.Value / 100.0f);
         });
+    }
+
+    private void OnDestroy()
+    {
+        OnNewGame -= Game_OnNewGame;
+        Item.OnCollected -= Item_OnCollected;
+        Player.OnPlayerDead -= Player_OnPlayerDead;
+        Player.OnMovementStarted -= Player_OnMovementStarted;
+        Tail.OnTailFullyDestroyed -= Tail_OnTailFullyDestroyed;
+        DatabaseHandler.OnPlayerDataFetched -= DatabaseHandler_OnPlayerDataFetched;
+        DatabaseHandler.OnPlayerDataFetchFailed -= DatabaseHandler_OnPlayerDataFetchFailed;
+        GooglePlayGamesManager.OnPlayerAuthenticated -= GooglePlayGamesManager_OnPlayerAuthenticated;
+        GooglePlayGamesManager.OnPlayerUnauthenticated -= GooglePlayGamesManager_OnPlayerUnauthenticated;
+        IAPManager.OnAdsRemoved -= IAPManager_OnAdsRemoved;
     }
 
     public void SetWorm(Worm _worm)
@@ -314,6 +328,7 @@ public class GameHandler : MonoBehaviour
             UpdatePlayerData(null);
         }
 
+        var localData = playerData;
         if (playerData == null)
         {
             playerData = data;
@@ -346,6 +361,9 @@ public class GameHandler : MonoBehaviour
 
                 BN_MenuSystem.instance.confirmLoadPlayerData.OnConfirmedFalse.AddListener(() =>
                 {
+                    // Keeps the record this device had before the fetch, or a new one at a first
+                    // start.
+                    playerData = localData;
                     UpdatePlayerData(null);
                     BN_MenuSystem.instance.confirmLoadPlayerData.Hide(false);
                     BN_MenuSystem.instance.mainMenu.Show(false);

@@ -73,6 +73,11 @@ public class GooglePlayGamesManager : MonoBehaviour
     {
     }
 
+    private void OnDestroy()
+    {
+        DatabaseHandler.OnFirebaseInitialized -= DatabaseHandler_OnFirebaseInitialized;
+    }
+
     /// <summary>
     /// Silent sign-in is delayed until Firebase is ready, so the data load it triggers can reach
     /// the database.

@@ -1,5 +1,14 @@
 using UnityEngine;
 
+public enum Direction
+{
+    NotSet,
+    Up,
+    Down,
+    Left,
+    Right
+}
+
 public class Helpers
 {
     /// <summary>

@@ -3,7 +3,15 @@ using DG.Tweening;
 
 public enum ItemType {
     Food,
-    Coin
+    Gold,
+    Energy
+}
+
+public enum ItemVisibility {
+    Always,
+    Never,
+    WhenBurrowed,
+    WhenNotBurrowed
 }
 
 // Sets the required components to prevent errors
@@ -91,7 +99,7 @@ public class Item : MonoBehaviour
     {
         switch(visibility)
         {
-            case ItemVisibility.Never:
+            case ItemVisibility.WhenNotBurrowed:
                 SetVisible(instant);
                 break;
             case ItemVisibility.Always:
@@ -107,7 +115,7 @@ public class Item : MonoBehaviour
     {
         switch (visibility)
         {
-            case ItemVisibility.Never:
+            case ItemVisibility.WhenNotBurrowed:
                 SetInvisible(instant);
                 break;
             case ItemVisibility.Always:

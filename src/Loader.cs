@@ -14,6 +14,11 @@ public class Loader : MonoBehaviour
         notificationText.gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        DatabaseHandler.OnPlayerDataFetchFailed -= DatabaseHandler_OnPlayerDataFetchFailed;
+    }
+
     private void DatabaseHandler_OnPlayerDataFetchFailed(PlayerData data)
     {
         reloadButton.SetActive(true);

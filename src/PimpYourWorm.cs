@@ -43,6 +43,11 @@ public class PimpYourWorm : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        IAPManager.OnAdsRemoved -= IAPManager_OnAdsRemoved;
+    }
+
     private void IAPManager_OnAdsRemoved()
     {
         removeAdsButton.gameObject.SetActive(false);

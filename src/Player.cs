@@ -154,6 +154,7 @@ public class Player : MonoBehaviour
         Tail.OnFullyBurrowed -= Player_OnFullyBurrowed;
         Tail.OnFullyUnBurrowed -= Player_OnFullyUnBurrowed;
         GameHandler.OnKillPlayer -= GameHandler_OnKillPlayer;
+        TouchController.OnMovementRegistered -= TouchController_OnMovementRegistered;
     }
 
     public bool IsBurrowed { get => burrowed; }

@@ -44,6 +44,12 @@ public class Spawner : MonoBehaviour
         GameHandler.OnNewGame += GameHandler_OnNewGame;
     }
 
+    private void OnDestroy()
+    {
+        Player.OnPlayerDead -= Player_OnPlayerDead;
+        GameHandler.OnNewGame -= GameHandler_OnNewGame;
+    }
+
     private void GameHandler_OnNewGame()
     {
         // The first spawn comes 2 s after a new game, then one every spawnDelayFood or
@@ -101,7 +107,7 @@ public class Spawner : MonoBehaviour
         // Counted by tag on every tick, so collected or destroyed food frees room by the next
         // tick.
         allFood = GameObject.FindGameObjectsWithTag("Food");
-        if (allFood != null && allFood.Length > maxFoodInGame)
+        if (allFood != null && allFood.Length >= maxFoodInGame)
         {
             canSpawnFood = false;
         }
@@ -139,7 +145,7 @@ public class Spawner : MonoBehaviour
         Quaternion handleOriginalRotation = Quaternion.Euler(Quaternion.identity.x, Quaternion.identity.y, Random.Range(0, 360));
 
         allGold = GameObject.FindGameObjectsWithTag("Gold");
-        if (allGold != null && allGold.Length > maxGoldInGame)
+        if (allGold != null && allGold.Length >= maxGoldInGame)
         {
             canSpawnGold = false;
         }

@@ -3,6 +3,13 @@ using DG.Tweening;
 using EZCameraShake;
 using UnityEngine;
 
+public enum TailType
+{
+    Default,
+    Normal,
+    Tip
+}
+
 /// <summary>
 /// One worm body segment. It switches to burrowed when it comes within 1 unit of a point where the
 /// head went down, and back when it reaches a point where the head came up.
@@ -265,7 +272,7 @@ public class Tail : MonoBehaviour
 
         tailType = _tailType;
 
-        if (tailType == TailType.Default)
+        if (tailType == TailType.Normal)
         {
             spriteRenderer.flipY = false;
             spriteRenderer.flipX = false;
