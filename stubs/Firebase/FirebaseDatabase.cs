@@ -73,17 +73,19 @@ namespace Firebase.Database
             catch (Exception e) { return Task.FromException(e); }
         }
 
+        // Read at once from the local files, so a run goes the same way each time.
         public Task<DataSnapshot> GetValueAsync()
         {
             string file = FilePath();
-            return Task.Run(() =>
+            try
             {
                 lock (gate)
                 {
                     CheckFolders(file);
-                    return new DataSnapshot(File.Exists(file) ? File.ReadAllText(file) : null);
+                    return Task.FromResult(new DataSnapshot(File.Exists(file) ? File.ReadAllText(file) : null));
                 }
-            });
+            }
+            catch (Exception e) { return Task.FromException<DataSnapshot>(e); }
         }
 
         public Task RemoveValueAsync()

@@ -17,11 +17,13 @@ namespace Firebase.Extensions
         static Task OnMainThread(Task task, Action run)
         {
             var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            task.ContinueWith(_ => Engine.Post(() =>
+            Action post = () => Engine.Post(() =>
             {
                 try { run(); done.SetResult(true); }
                 catch (Exception e) { Debug.LogError(e); done.SetException(e); }
-            }), TaskScheduler.Default);
+            });
+            if (task.IsCompleted) post();
+            else task.ContinueWith(_ => post(), TaskScheduler.Default);
             return done.Task;
         }
     }
