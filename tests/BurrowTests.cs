@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading;
 using EZCameraShake;
 using UnityEngine;
 using Xunit;
@@ -11,8 +10,6 @@ public class BurrowTests
     static Player NewGame()
     {
         Play.Start();
-        // The record loads on task threads: under load it can take longer than the fixture's wait.
-        for (int i = 0; i < 2000 && Program.Find<UnityEngine.UI.Button>("Play") == null; i++) { Thread.Sleep(5); Engine.Step(); }
         Play.NewGame();
         Object.FindObjectOfType<Spawner>().CancelInvoke();
         foreach (var item in Object.FindObjectsOfType<Item>()) Object.Destroy(item.gameObject);

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,11 +14,10 @@ public class MoveTests
 {
     static float t0;
 
-    /// <summary>Waits (in real time) for the main menu, seeds Random and starts a game.</summary>
+    /// <summary>Seeds Random and starts a game.</summary>
     static void Begin(bool start = true)
     {
         if (start) Play.Start();
-        for (int i = 0; i < 400 && Program.Find<Button>("Play") == null; i++) { Thread.Sleep(10); Play.Do("wait 0.05"); }
         UnityEngine.Random.InitState(7);
         Play.Do("click Play", "wait 1", "click Next", "wait 1", "click Start");
         t0 = Time.time;
