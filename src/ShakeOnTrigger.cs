@@ -10,7 +10,7 @@ public class ShakeOnTrigger : MonoBehaviour
 		_shakeInstance = EZCameraShake.CameraShaker.Instance.StartShake(2f, 15, 2f);
 		// Faded out at once so it stays quiet until the player enters.
 		_shakeInstance.StartFadeOut(0f);
-		_shakeInstance.DeleteOnInactive = true;
+		_shakeInstance.DeleteOnInactive = false;
 	}
 
 	/// <summary>
