@@ -115,10 +115,12 @@ public class Tail : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades toward burrowingAlpha over 0.2 s; immediate jumps to that value first.
+    /// Marks the segment burrowed and fades toward burrowingAlpha over 0.2 s; immediate jumps to
+    /// that value first.
     /// </summary>
     public void StartBurrowEffect(bool immediate = false)
     {
+        IsBurrowed = true;
         float fadeDuration = 0.2f;
         if (immediate)
         {
@@ -129,6 +131,7 @@ public class Tail : MonoBehaviour
 
     public void EndBurrowEffect(bool immediate = false)
     {
+        IsBurrowed = false;
         float fadeDuration = 0.2f;
         if (immediate)
         {

@@ -173,6 +173,20 @@ public class BurrowTests
     }
 
     [Fact]
+    public void ASegmentGrownUndergroundIsUnderground()
+    {
+        var worm = NewGame();
+        Next("Space");
+        Put(Prefab(2), Head + Vector3.right);
+        Next(); Next();
+        Assert.Equal(4, worm.GetTailLength());
+        Put(Bottom, Head);
+        Play.Do("wait 0.1");
+        Assert.Equal(4, worm.GetTailLength());
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void TheWormExplodesOnTheBorderAndSavesTheRecordThenTheMenuComesBack()
     {
         NewGame();
