@@ -49,7 +49,9 @@ public class MoveTests
     {
         var g = Tagged("Tail").Single(t => Cell(t) == (x, y));
         var r = g.GetComponent<SpriteRenderer>();
-        return r.sprite.name + (int)Math.Round(g.transform.rotation.eulerAngles.z) + (r.flipX ? "x" : "") + (r.flipY ? "y" : "");
+        var q = g.transform.rotation;
+        int z = ((int)Math.Round(Math.Atan2(q.z, q.w) * 360 / Math.PI) + 360) % 360;
+        return r.sprite.name + z + (r.flipX ? "x" : "") + (r.flipY ? "y" : "");
     }
 
     /// <summary>From the first step, drives the worm round a 5 by 5 square for the given number of sides.</summary>
