@@ -30,11 +30,10 @@ public class StartTests
 
     static int Logged(string part) { return Engine.Log.Count(l => l.Contains(part)); }
 
-    // The database answers on task threads: run frames until done (or 30 s of real time), then let panels settle.
+    // Runs frames until done (10 s at most), then lets panels settle.
     static void Until(Func<bool> done)
     {
-        var end = DateTime.UtcNow.AddSeconds(30);
-        while (!done() && DateTime.UtcNow < end) Engine.Step();
+        for (int i = 0; i < 600 && !done(); i++) Engine.Step();
         Engine.Wait(1);
     }
 
