@@ -342,7 +342,7 @@ public static class Scene
         // Main menu
         var mainMenu = Panel("MainMenuPanel", T(canvas));
         var mm = T(mainMenu.gameObject);
-        Text("Title", mm, "WORMIE");
+        Text("Title", mm, "WORM GAME");
         var version = Text("VersionText", mm, "");
         Btn("Play", mm, game.OpenInstructions);
         Btn("Options", mm, game.ShowOptions);
