@@ -1,5 +1,5 @@
 // The start: loads the scene and runs it on commands read from standard input, one a line; Look.Screen
-// prints the screen as text (menu panels, texts, buttons, sliders, then the field as characters).
+// prints the screen as text (menu panels, texts, buttons, sliders, the camera, then the field as characters).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -94,7 +94,7 @@ public static class Program
 
 public static class Look
 {
-    /// <summary>The screen as text: panels, texts, buttons and sliders that are active, then the field.</summary>
+    /// <summary>The screen as text: panels, texts, buttons and sliders that are active, the camera, then the field.</summary>
     public static string Screen()
     {
         var sb = new StringBuilder();
@@ -109,11 +109,15 @@ public static class Look
         foreach (var g in objects)
             if (g.GetComponent<Slider>() is Slider s && s.isActiveAndEnabled)
                 sb.AppendLine("slider " + g.name + ": " + s.value.ToString(CultureInfo.InvariantCulture));
+        if (Camera.main != null)
+            sb.AppendLine("camera " + OneDecimal(Camera.main.transform.position.x) + " " + OneDecimal(Camera.main.transform.position.y));
         Field(sb, objects);
         return sb.ToString();
     }
 
     static int Round(float v) { return (int)Math.Floor(v + 0.5f); }
+    // One decimal; + 0.0 turns a rounded -0.0 into 0.0.
+    static string OneDecimal(float v) { return (Math.Round(v, 1) + 0.0).ToString("0.0", CultureInfo.InvariantCulture); }
 
     /// <summary>
     /// Two grids side by side, each framed by the border cells ('#'): on the left the sprites drawn at

@@ -228,6 +228,7 @@ public class MenuTests
         Play.Do("wait 5");
         Assert.Empty(shaker.ShakeInstances);
         Assert.Equal(shaker.RestPosition, cam.localPosition);
+        Assert.Contains("camera 0.0 0.0", Look.Screen());
 
         var target = new GameObject("Target");
         var quake = new GameObject("Quake").AddComponent<ShakeByDistance>();

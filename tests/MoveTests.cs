@@ -105,6 +105,7 @@ public class MoveTests
         At(9.9);
         var cam = Camera.main.transform.position;
         Assert.Equal(Head(), ((int)Math.Round(cam.x), (int)Math.Round(cam.y)));
+        Assert.Contains($"camera {Head().Item1}.0 {Head().Item2}.0", Look.Screen());
         Assert.True(hole.transform.localScale.x < 1f);
         Assert.False(Shoe());
 
