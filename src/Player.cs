@@ -217,7 +217,7 @@ public class Player : MonoBehaviour
                 c?.StartCollapse();
 
                 parent?.DetachChildren();
-                c.transform.parent = spawnContainer;
+                if (c != null) c.transform.parent = spawnContainer;
                 Destroy(burrowingEffectEnd);
             });
         }
@@ -245,7 +245,7 @@ public class Player : MonoBehaviour
                 c?.StartCollapse();
 
                 parent?.DetachChildren();
-                c.transform.parent = spawnContainer;
+                if (c != null) c.transform.parent = spawnContainer;
                 Destroy(burrowingEffectStart);
             });
         }

@@ -183,6 +183,12 @@ public class BurrowTests
         Put(Bottom, Head);
         Play.Do("wait 0.1");
         Assert.Equal(4, worm.GetTailLength());
+        // Two segments still above ground are squished in one frame, each reporting where the head went down.
+        Vector3 down = Head + new Vector3(-2, 0, 0);
+        Put(Bottom, down + new Vector3(-1.5f, 0, 0));
+        Play.Do("wait 1");
+        Assert.Equal(2, worm.GetTailLength());
+        Assert.Equal("SpawnContainer", All("Hole(Clone)").Single(h => h.transform.position == down).transform.parent.tag);
         Play.NoErrors();
     }
 
