@@ -6,10 +6,12 @@ using Xunit;
 
 public class BurrowTests
 {
-    // A new game with no random items or shoes in the way: the worm at (-3, 0) heading right.
+    // A new game with no random items or shoes in the way: the worm at (-3, 0) heading right. Random
+    // is seeded, as food spawned before the field is cleared can lie on the worm's path and be eaten.
     static Player NewGame()
     {
         Play.Start();
+        UnityEngine.Random.InitState(7);
         Play.NewGame();
         Object.FindObjectOfType<Spawner>().CancelInvoke();
         foreach (var item in Object.FindObjectsOfType<Item>()) Object.Destroy(item.gameObject);
