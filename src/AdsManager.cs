@@ -92,7 +92,11 @@ public class AdsManager: MonoBehaviour
         // Initialization must come before any ad request built below.
         MobileAds.Initialize(appId);
 
-        InitializeVideoAd();
+        // The ads initialization event may have set up the rewarded video before Start.
+        if (rewardBasedVideo == null)
+        {
+            InitializeVideoAd();
+        }
 
         RequestRewardBasedVideo();
     }

@@ -108,9 +108,9 @@ public class BN_MenuPanel : MonoBehaviour
 
     public void HideDelayed(float delay)
     {
-        // Invoke calls Hide by name with its default argument, so the hide does not wait for a
-        // running transition.
-        Invoke("Hide", delay);
+        // Invoke calls only methods without parameters, so Hide is reached through HideWithoutWait;
+        // the hide does not wait for a running transition.
+        Invoke("HideWithoutWait", delay);
     }
 
     public void HideDelayedWithWait(float delay)
@@ -119,6 +119,11 @@ public class BN_MenuPanel : MonoBehaviour
     }
 
     internal void HideWithWait()
+    {
+        Hide(true);
+    }
+
+    internal void HideWithoutWait()
     {
         Hide();
     }

@@ -348,10 +348,10 @@ public class GameHandler : MonoBehaviour
         else
         {
             // A record last saved from another device needs the player's confirmation before it
-            // replaces local data. Listeners are added on every fetch and never removed, so
-            // repeated fetches stack up handlers.
+            // replaces local data. The listeners of an earlier fetch are removed first.
             if (!playerData.identifier.Equals(deviceUniqueIdentifier))
             {
+                BN_MenuSystem.instance.confirmLoadPlayerData.OnConfirmedTrue.RemoveAllListeners();
                 BN_MenuSystem.instance.confirmLoadPlayerData.OnConfirmedTrue.AddListener(() =>
                 {
                     UpdatePlayerData(playerData);
@@ -359,6 +359,7 @@ public class GameHandler : MonoBehaviour
                     BN_MenuSystem.instance.mainMenu.Show(false);
                 });
 
+                BN_MenuSystem.instance.confirmLoadPlayerData.OnConfirmedFalse.RemoveAllListeners();
                 BN_MenuSystem.instance.confirmLoadPlayerData.OnConfirmedFalse.AddListener(() =>
                 {
                     // Keeps the record this device had before the fetch, or a new one at a first

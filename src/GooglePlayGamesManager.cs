@@ -90,9 +90,9 @@ public class GooglePlayGamesManager : MonoBehaviour
 
     private void Authenticate()
     {
-        // The false argument requests silent sign-in. The callback raises the same events as the
+        // The true argument requests silent sign-in. The callback raises the same events as the
         // interactive SignIn.
-        GooglePlayGames.PlayGamesPlatform.Instance.Authenticate(SignInCallback, false);
+        GooglePlayGames.PlayGamesPlatform.Instance.Authenticate(SignInCallback, true);
     }
 
     /// <summary>

@@ -185,8 +185,8 @@ public class Tail : MonoBehaviour
     void OnDestroy()
     {
         // Points not yet reached are reported as passed, so listeners still get them after this
-        // segment is gone.
-        for (int i = 0; i < startBurrowPositions.Count; i++)
+        // segment is gone. The loops run backwards because entries are removed inside them.
+        for (int i = startBurrowPositions.Count - 1; i >= 0; i--)
         {
             Vector3 pos = startBurrowPositions[i];
 
@@ -195,7 +195,7 @@ public class Tail : MonoBehaviour
         }
 
 
-        for (int i = 0; i < endBurrowPositions.Count; i++)
+        for (int i = endBurrowPositions.Count - 1; i >= 0; i--)
         {
             Vector3 pos = endBurrowPositions[i];
 

@@ -192,6 +192,17 @@ public class BurrowTests
         Assert.Equal(2, worm.GetTailLength());
         Assert.Equal("SpawnContainer", All("Hole(Clone)").Single(h => h.transform.position == down).transform.parent.tag);
         Play.NoErrors();
+
+        // Down, up and down again; the tip, behind the first point, is cut and reports both points it had not
+        // reached, so the second burrow start goes before the new tip gets there.
+        worm = NewGame();
+        Next("Space"); Next("Space"); Next("Space");
+        Vector3 second = Head;
+        Put(Bottom, second + new Vector3(-3.5f, 0, 0));
+        Play.Do("wait 0.6");
+        Assert.Equal(2, worm.GetTailLength());
+        Assert.False(At("BurrowStart(Clone)", second));
+        Play.NoErrors();
     }
 
     [Fact]
