@@ -169,7 +169,9 @@ public class MenuTests
     [Fact]
     public void PaidRemoveAdsDropsTheBannerAndTheNextStartRequestsNoAds()
     {
+        // Bought in a second start, after the first start's shop screen is gone.
         var data = Play.Start();
+        Play.Start(data);
         Play.Do("click Play", "wait 1", "click Next", "wait 1");
         Assert.True(Play.Shown("PimpRemoveAds"));
         UnityPurchasing.PurchasesPay = true;

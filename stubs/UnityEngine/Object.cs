@@ -17,6 +17,11 @@ namespace UnityEngine
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
+        internal void Alive()
+        {
+            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+        }
+
         public static bool operator ==(Object a, Object b)
         {
             bool an = IsNull(a), bn = IsNull(b);
@@ -83,6 +88,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            Alive();
             if (activeSelfValue == value) return;
             var before = Engine.Hierarchy(this).Select(g => g.activeInHierarchy).ToList();
             activeSelfValue = value;
@@ -184,11 +190,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal readonly List<Engine.Timer> invokes = new List<Engine.Timer>();
         [NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-
-        void Alive()
-        {
-            if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
-        }
 
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
 
