@@ -130,7 +130,7 @@ public class BN_MenuPanel : MonoBehaviour
 
     /// <summary>
     /// With waitUntilCompleted false, a running hide is finished at once; with true, the call is
-    /// ignored while a transition runs, and IsTransitioning stays true after this show completes.
+    /// ignored while a transition runs.
     /// </summary>
     public void Show(bool waitUntilCompleted = false)
     {
@@ -231,10 +231,7 @@ public class BN_MenuPanel : MonoBehaviour
         // set timeScale to 0.
         tweenerIn = transform.DOLocalMove(Vector3.zero, transSpeedIn).SetEase(easeInType).SetUpdate(true)
                             .OnComplete(() => {
-                                if(!waitUntilCompleted)
-                                {
-                                    IsTransitioning = false;
-                                }
+                                IsTransitioning = false;
                                 if (OnShown != null)
                                 {
                                     OnShown.Invoke();

@@ -134,8 +134,12 @@ public class DatabaseHandler : MonoBehaviour
 
         yield return new WaitUntil(() => setTask.IsCompleted || setTask.IsFaulted);
 
-        // IsCompleted is also true on failure, so the log prints even when the write failed.
-        if (setTask.IsCompleted)
+        // IsCompleted is also true on failure, so a faulted or canceled write is logged as failed.
+        if (setTask.IsFaulted || setTask.IsCanceled)
+        {
+            Debug.LogError("Could not save player data to Firebase: " + setTask.Exception);
+        }
+        else
         {
             Debug.Log("Saved player data to Firebase.");
         }
