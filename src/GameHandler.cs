@@ -139,7 +139,7 @@ public class GameHandler : MonoBehaviour
         spawnContainer = GameObject.FindGameObjectWithTag("SpawnContainer").transform;
 
         virtualCam = GameObject.Find("CM vcam1").GetComponent<CinemachineVirtualCamera>();
-        cmBrainMain =     Camera.main.GetComponent<CinemachineBrain>();
+        cmBrainMain = Camera.main.GetComponent<CinemachineBrain>();
         cinemachineConfiner = virtualCam.GetComponent<CinemachineConfiner>();
 
         var scoreText = GameObject.Find("ScoreValue").GetComponent<TMPro.TextMeshProUGUI>();
@@ -150,7 +150,7 @@ public class GameHandler : MonoBehaviour
 
         // Setting the value before subscribing means the slider and colour are drawn once at full
         // energy as soon as the subscription runs.
-        energy.Value = 100;
+        energy.Value = maxEnergy;
         energy.Subscribe(_ =>
         {
             energySlider.value = energy.Value;
@@ -476,18 +476,18 @@ public class GameHandler : MonoBehaviour
                     playerData.insectsKilled++;
                     score.Value += value;
                     energy.Value += 10;
-                    if (energy.Value > 100)
+                    if (energy.Value > maxEnergy)
                     {
-                        energy.Value = 100;
+                        energy.Value = maxEnergy;
                     }
                     break;
                 }
             case ItemType.Energy:
                 {
                     energy.Value += value;
-                    if (energy.Value > 100)
+                    if (energy.Value > maxEnergy)
                     {
-                        energy.Value = 100;
+                        energy.Value = maxEnergy;
                     }
                     break;
                 }
@@ -517,7 +517,7 @@ public class GameHandler : MonoBehaviour
 
         // Reset stats
         score.Value = 0;
-        energy.Value = 100;
+        energy.Value = maxEnergy;
 
         // Do spawn effect
         CancelInvoke("PlayerSpawnEffect");
