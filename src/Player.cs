@@ -94,7 +94,7 @@ public class Player : MonoBehaviour
         TouchController.OnMovementRegistered += TouchController_OnMovementRegistered;
 
         cam = Camera.main;
-        cameraShaker = Camera.main.GetComponent<EZCameraShake.CameraShaker>();
+        cameraShaker = Camera.main.GetComponent<CameraShaker>();
         cameraShaker.enabled = false;
         startPos = transform.position;
         previousPos = transform.position;
@@ -213,11 +213,11 @@ public class Player : MonoBehaviour
                 burrowingEffectEnds.Remove(burrowingEffectEnd);
                 Transform parent = burrowingEffectEnd.transform.parent;
 
-                Hole c = parent?.GetComponentInChildren<Hole>();
-                c?.StartCollapse();
+                Hole hole = parent?.GetComponentInChildren<Hole>();
+                hole?.StartCollapse();
 
                 parent?.DetachChildren();
-                if (c != null) c.transform.parent = spawnContainer;
+                if (hole != null) hole.transform.parent = spawnContainer;
                 Destroy(burrowingEffectEnd);
             });
         }
@@ -241,11 +241,11 @@ public class Player : MonoBehaviour
                 burrowingEffectStarts.Remove(burrowingEffectStart);
                 Transform parent = burrowingEffectStart.transform.parent;
 
-                Hole c = parent?.GetComponentInChildren<Hole>();
-                c?.StartCollapse();
+                Hole hole = parent?.GetComponentInChildren<Hole>();
+                hole?.StartCollapse();
 
                 parent?.DetachChildren();
-                if (c != null) c.transform.parent = spawnContainer;
+                if (hole != null) hole.transform.parent = spawnContainer;
                 Destroy(burrowingEffectStart);
             });
         }
@@ -665,8 +665,8 @@ public class Player : MonoBehaviour
             GameObject item = burrowingEffectStarts[i];
             burrowingEffectStarts.Remove(item);
             Transform parent = item.transform.parent;
-            Hole c = parent?.GetComponentInChildren<Hole>();
-            c?.StartCollapse();
+            Hole hole = parent?.GetComponentInChildren<Hole>();
+            hole?.StartCollapse();
 
             parent?.DetachChildren();
             Destroy(item);
@@ -678,8 +678,8 @@ public class Player : MonoBehaviour
             GameObject item = burrowingEffectEnds[i];
             burrowingEffectEnds.Remove(item);
             Transform parent = item.transform.parent;
-            Hole c = parent?.GetComponentInChildren<Hole>();
-            c?.StartCollapse();
+            Hole hole = parent?.GetComponentInChildren<Hole>();
+            hole?.StartCollapse();
 
             parent?.DetachChildren();
             Destroy(item);

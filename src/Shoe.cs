@@ -14,7 +14,7 @@ public class Shoe : MonoBehaviour
     void Start()
     {
         spawnContainer = GameObject.FindGameObjectWithTag("SpawnContainer").transform;
-        cameraShaker = Camera.main.GetComponent<EZCameraShake.CameraShaker>();
+        cameraShaker = Camera.main.GetComponent<CameraShaker>();
         cameraShaker.enabled = false;
     }
 
@@ -22,7 +22,7 @@ public class Shoe : MonoBehaviour
     {
 
         // The integer Random.Range excludes its maximum, so this is a 50/50 flip.
-        bool rndFlip = (Random.Range(0, 2) == 1) ? true : false;
+        bool rndFlip = Random.Range(0, 2) == 1;
         spriteRenderer = GetComponent<SpriteRenderer>();
         spriteRenderer.flipX = rndFlip;
         Debug.Log("Flip: " + rndFlip);
